@@ -350,6 +350,7 @@ namespace outlook2jira
             resources.ApplyResources(this.checkBoxPreselectAttachments, "checkBoxPreselectAttachments");
             this.checkBoxPreselectAttachments.Name = "checkBoxPreselectAttachments";
             this.checkBoxPreselectAttachments.UseVisualStyleBackColor = true;
+            this.checkBoxPreselectAttachments.CheckedChanged += new System.EventHandler(this.checkBoxPreselectAttachments_CheckedChanged);
             // 
             // checkBoxAddTimestampToAttachment
             // 

@@ -366,7 +366,7 @@ namespace outlook2jira
         /// <summary>Extracts all Jira issue keys from a subject.</summary>
         /// <param name="subject">The subject.</param>
         /// <returns>List of issue keys</returns>
-        internal List<string> GetIssueKeyFromSubject(string subject, string regex)
+        internal List<string> GetIssueKeyFromSubject(string subject, string regex = "")
         {
             var issueKeyList = new List<string>();
             if (string.IsNullOrEmpty(subject))
@@ -553,7 +553,6 @@ namespace outlook2jira
                         }
                         else
                         {
-                            attachmentText += "!" + getAttachmentNameWithSuffix(att.FileName, attachmentSuffix) + "!" + Environment.NewLine;
                             attachmentText += "!" + getAttachmentNameWithSuffix(att.FileName, attachmentSuffix) + "!" + Environment.NewLine;
                         }
                     }

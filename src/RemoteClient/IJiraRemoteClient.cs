@@ -9,7 +9,7 @@ namespace outlook2jira.RemoteClient
     interface IJiraRemoteClient
     {
         License GetLicenseInfo();
-        IEnumerable<JEMHProfile> GetJEMHProfiles();
+        List<JEMHProfile> GetJEMHProfiles();
         JEMHResponse ForwardMailToJEMH(string mimeMail, string profileId);
         JiraSession GetJiraSession();
         CreateIssueMetaData GetCreateIssueMetaData();
@@ -23,12 +23,12 @@ namespace outlook2jira.RemoteClient
         /// </summary>
         IEnumerable<JiraAttachment> AddAttachment(string issueKey, List<KeyValuePair<string, System.IO.MemoryStream>> streams);
         void assignIssue(string issueKey, string userName);
-        IEnumerable<Status> GetStatuses();
+        List<Status> GetStatuses();
         JiraSearchResult SearchByJql(string jqlQuery);
         JiraComment AddComment(string issueKey, string comment);
         JiraUser GetUser(string username, string password, string jiraUrl);
-        IEnumerable<IssueType> GetIssueTypes();
-        IEnumerable<Field> GetFields();
+        List<IssueType> GetIssueTypes();
+        List<Field> GetFields();
         IEnumerable<Project> GetAllVisibleProjects();
         string getRawResponseCreateMeta(string projectId, string issueTypeId);
         /// <summary>

@@ -101,5 +101,101 @@ namespace outlook2jira.RemoteClient
         /// </summary>
         public JiraUser Author { get; set; }
     }
+
+    public class Project
+    {
+        public string Id { get; set; }
+        public string Key { get; set; }
+        public string Name { get; set; }
+        public List<IssueType> Issuetypes { get; set; }
+
+        /// <summary>
+        /// The text the project combo boxes show.
+        /// </summary>
+        public string Display
+        {
+            get { return Name + " (" + Key + ")"; }
+        }
+    }
+
+    public class CreateIssueMetaData
+    {
+        public List<Project> Projects { get; set; }
+    }
+
+    public class JiraIssue
+    {
+        public string Id { get; set; }
+        public string Key { get; set; }
+        public IssueFields Fields { get; set; }
+
+        /// <summary>
+        /// The text the issue list shows: the key and, where the search returned it, the summary.
+        /// </summary>
+        public string Display
+        {
+            get { return Fields == null ? Key : Key + " - " + Fields.Summary; }
+        }
+    }
+
+    public class IssueFields
+    {
+        public IssueFields()
+        {
+            this.CustomField = new List<CustomField>();
+        }
+        public string Summary { get; set; }
+        public string Description { get; set; }
+        public JiraUser Assignee { get; set; }
+        public List<CustomField> CustomField { get; set; }
+    }
+
+    public class CustomField
+    {
+        public string Id { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class Status
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class JiraComment
+    {
+        public string Id { get; set; }
+        public string Body { get; set; }
+    }
+
+    class Field
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public bool Custom { get; set; }
+        public FieldSchema Schema { get; set; }
+    }
+
+    /// <summary>
+    /// The session the server opened (its name and value) and the cookies of that response.
+    /// </summary>
+    public class JiraSession
+    {
+        public Dictionary<string, string> Session { get; set; }
+        public IDictionary<string, string> cookies { get; set; }
+    }
+
+    /// <summary>
+    /// What the mail handler did with a delivered mail.
+    /// </summary>
+    class JEMHResponse
+    {
+        public List<JiraIssue> CreatedIssues { get; set; }
+        public List<JiraIssue> UpdatedIssues { get; set; }
+        public List<JiraIssue> CommentedIssues { get; set; }
+        public JEMHFilterResult FilterResult { get; set; }
+        public List<JEMHHint> Hints { get; set; }
+    }
     #endregion
+
 }

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using NLog;
 using RestSharp;
 using RestSharp.Deserializers;
+using RestSharp.Serialization.Json;
 using System.Net;
 using System.Resources;
 using System.Reflection;
@@ -212,7 +213,7 @@ namespace outlook2jira.RemoteClient
         }
 
 
-        public IEnumerable<JEMHProfile> GetJEMHProfiles()
+        public List<JEMHProfile> GetJEMHProfiles()
         {
             try
             {
@@ -299,7 +300,7 @@ namespace outlook2jira.RemoteClient
             }
         }
 
-        public IEnumerable<Status> GetStatuses()
+        public List<Status> GetStatuses()
         {
             try
             {
@@ -611,7 +612,7 @@ namespace outlook2jira.RemoteClient
         }
 
 
-        public IEnumerable<IssueType> GetIssueTypes()
+        public List<IssueType> GetIssueTypes()
         {
             try
             {
@@ -634,7 +635,7 @@ namespace outlook2jira.RemoteClient
         }
 
 
-        public IEnumerable<Field> GetFields()
+        public List<Field> GetFields()
         {
             try
             {
