@@ -150,6 +150,9 @@ namespace OutlookStandIn
             {
                 MessageBox.Show(this, ex.ToString(), button.Caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+            // The window is active again when the add-in's modal dialogs close; Mono raises
+            // Activated only under a window manager that reports the active window.
+            RefreshRibbon();
         }
     }
 
