@@ -49,7 +49,7 @@ namespace O2J.Tests
             using (Env env = new Env(connected: false))
             {
                 env.Host.Load(typeof(Outlook2Jira));
-                System.Func<string, System.Collections.Generic.List<string>> login = password => Ui.Run(() => env.Host.Click("Connection settings"), form =>
+                System.Func<string, System.Collections.Generic.List<string>> login = password => Ui.Run<ConfigLogin>(() => env.Host.Click("Connection settings"), form =>
                 {
                     TextBox[] fields = form.Controls.OfType<TextBox>().ToArray();
                     fields[0].Text = env.Jira.BaseUrl + "/";
@@ -78,7 +78,7 @@ namespace O2J.Tests
                 env.Settings.setHeaderInformation(true);
                 env.Settings.saveStorageItem();
                 env.Host.Load(typeof(Outlook2Jira));
-                System.Collections.Generic.List<string> seen = Ui.Run(() => env.Host.Click("Advanced configuration"), form =>
+                System.Collections.Generic.List<string> seen = Ui.Run<ConfigAdvanced>(() => env.Host.Click("Advanced configuration"), form =>
                 {
                     Assert.True(Ui.Get<CheckBox>(form, "checkBoxHeaderInformation").Checked);
                     ComboBox issueTypes = Ui.Get<ComboBox>(form, "comboBoxAllIssueTypes");

@@ -82,7 +82,13 @@ namespace O2J.Tests
     /// </summary>
     public static class Ui
     {
-        public static List<string> Run(System.Action action, Action<Form> handle = null)
+        public static List<string> Run(System.Action action)
+        {
+            return Run<Form>(action, null);
+        }
+
+        /// <summary>As Run, handing each new window of type T to handle before it is closed.</summary>
+        public static List<string> Run<T>(System.Action action, Action<T> handle) where T : Form
         {
             List<string> seen = new List<string>();
             System.Exception failure = null;
@@ -98,9 +104,9 @@ namespace O2J.Tests
                     {
                         try
                         {
-                            if (handle != null && !form.GetType().Name.Equals("MessageBoxForm"))
+                            if (handle != null && form is T)
                             {
-                                handle(form);
+                                handle((T)form);
                             }
                         }
                         catch (System.Exception e)
