@@ -473,9 +473,9 @@ namespace outlook2jira
             //query to select project
             string jqlProjectQuery = "";
             // SelectedValue is the project Id string, or "0" for the all-projects entry.
-            if (!((string)comboBoxSelectProject.SelectedValue).Equals("0"))
+            if (comboBoxSelectProject.SelectedValue != null && !((string)comboBoxSelectProject.SelectedValue).Equals("0"))
             {
-                jqlProjectQuery = "project = " + (string)comboBoxSelectProject.SelectedValue + " AND ";
+                jqlProjectQuery = "project = " + (string)comboBoxSelectProject.SelectedValue + " ";
             }
 
             //remove special characters of the search syntax
@@ -521,14 +521,14 @@ namespace outlook2jira
             }
             
             //complete jql query
-            string jqlQuery = jqlProjectQuery + jqlScopeQuery;
+            string jqlQuery = jqlProjectQuery + (jqlProjectQuery.Equals("") || jqlScopeQuery.Equals("") ? "" : "AND ") + jqlScopeQuery;
 
             //query to select by status
             if (listBoxStatus.SelectedItems.Count > 0)
             {
                 // Appends the selected status Ids, for example "AND status in (1, 3)". The counter
                 // keeps a separator from following the last Id.
-                jqlQuery += "AND status in (";
+                jqlQuery += (jqlQuery.Equals("") ? "" : "AND ") + "status in (";
                 int count = 1;
                 foreach (RemoteClient.Status status in listBoxStatus.SelectedItems)
                 {
@@ -635,8 +635,10 @@ namespace outlook2jira
                 {
                     releaseAttachmentObject = true;
                 }
-                addComment(remoteIssue.Key, imageMarkup, releaseAttachmentObject);
-                addedComments.Add(remoteIssue.Key);
+                if (addComment(remoteIssue.Key, imageMarkup, releaseAttachmentObject) != null || checkBoxAttachmentsOnly.Checked)
+                {
+                    addedComments.Add(remoteIssue.Key);
+                }
                 i++;
             }
             // The dialog is hidden first so the confirmation box is not covered before Close.

@@ -41,6 +41,7 @@ namespace outlook2jira
                 // redirect to login page
                 ConfigLogin conf = new ConfigLogin();
                 conf.ShowDialog();
+                conf.Dispose();
                 return;
             }
 
@@ -143,9 +144,9 @@ namespace outlook2jira
             userProperties.setDoNotAddDescription(checkBoxAddDescription.Checked);
             userProperties.setWikifyDisabled(checkBoxDisableWikify.Checked);
             // copy email address to Custom Field combobox values
-            userProperties.setCopyMailAddressToCFSender(comboBoxCFMapSender.SelectedValue.ToString());
-            userProperties.setCopyMailAddressToCFRecipient(comboBoxCFMapRecipient.SelectedValue.ToString());
-            userProperties.setCopyMailAddressToCFCc(comboBoxCFMapCC.SelectedValue.ToString());
+            userProperties.setCopyMailAddressToCFSender(Convert.ToString(comboBoxCFMapSender.SelectedValue));
+            userProperties.setCopyMailAddressToCFRecipient(Convert.ToString(comboBoxCFMapRecipient.SelectedValue));
+            userProperties.setCopyMailAddressToCFCc(Convert.ToString(comboBoxCFMapCC.SelectedValue));
 
             // JEMH Profile
             if (listBoxJEMHProfiles.SelectedIndex != -1)
@@ -323,13 +324,13 @@ namespace outlook2jira
         {
             String logFile = getLogFile();
             if (logFile != null) {
-                // Single quotes are stripped only for the existence check; the quoted path is what
-                // gets shown and passed to notepad.
+                // Single quotes are stripped for the existence check and for notepad; the quoted
+                // path is what gets shown.
                 string noHighlighted = Regex.Replace(logFile, @"'", "");
                 if (File.Exists(noHighlighted))
                 {
                     MessageBox.Show(logFile);
-                    Process.Start("notepad.exe", logFile);
+                    Process.Start("notepad.exe", noHighlighted);
                 }
                 else {
                    MessageBox.Show(resMan.GetString("showLogNoLogFileFound") +" "+ logFile,"Logging", 

@@ -232,7 +232,7 @@ namespace outlook2jira
                     {
                         className = link.GetAttribute("className");
                         //classname may contain multiple class names
-                        if (!string.IsNullOrEmpty(className) && names.Contains(className))
+                        if (!string.IsNullOrEmpty(className) && className.Split(' ').Any(names.Contains))
                         {
                             link.Style = "display:none";
                         }

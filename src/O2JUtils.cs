@@ -208,7 +208,7 @@ namespace outlook2jira
             string mailbody = mailItem.HTMLBody;
             // register all images of this mail to be replaced by a JIRA image reference
             string imageTag = "<img[^>]*?src\\s*=\\s*[\"']?([^'\" >]+?)[ '\"][^>]*?>";
-            Regex exp = new Regex(imageTag);
+            Regex exp = new Regex(imageTag, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             MatchCollection m = Regex.Matches(mailbody, imageTag, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
@@ -226,7 +226,7 @@ namespace outlook2jira
             {
                 // The count of 1 replaces only the first remaining tag, and that tag is then gone
                 // from the next search, so each pass moves one tag further.
-                mailbody = exp.Replace(mailbody, images.ElementAt(i), 1);
+                mailbody = exp.Replace(mailbody, images.ElementAt(i).Replace("$", "$$"), 1);
             }
 
             return mailbody;

@@ -429,6 +429,9 @@ namespace outlook2jira
                 adxOlExplorerMainMenu2007.UseForRibbon = false;
                 adxRibbonContextMenu1.Enabled = false;
                 adxRibbonTabO2J.Visible = false;
+                adxCommandBarPopup2007.Visible = false;
+                adxCommandBarButton2007CreateJiraIssue.Visible = false;
+                adxCommandBarButton2007AddComment.Visible = false;
                 // A null userProperties marks a failed start. The Visible callback for the forward
                 // buttons checks for it and keeps them hidden.
                 userProperties = null;
@@ -451,6 +454,7 @@ namespace outlook2jira
         {
             ConfigLogin createJiraIssueDialog = new ConfigLogin();
             createJiraIssueDialog.ShowDialog();
+            createJiraIssueDialog.Dispose();
         }
 
         void adxRibbonButtonAdvancedConfig_OnClick(object sender, IRibbonControl control, bool pressed)
@@ -461,12 +465,14 @@ namespace outlook2jira
             {
                 adv.ShowDialog();
             }
+            adv.Dispose();
         }
 
         void adxRibbonButtonAbout_OnClick(object sender, IRibbonControl control, bool pressed)
         {
             AboutO2J about = new AboutO2J();
             about.ShowDialog();
+            about.Dispose();
         }
 
 
@@ -474,6 +480,7 @@ namespace outlook2jira
         {
             ConfigLogin createJiraIssueDialog = new ConfigLogin();
             createJiraIssueDialog.ShowDialog();
+            createJiraIssueDialog.Dispose();
         }
 
         void adxCommandBarButton2007AdvancedConfig_Click(object sender)
@@ -483,12 +490,14 @@ namespace outlook2jira
             {
                 adv.ShowDialog();
             }
+            adv.Dispose();
         }
 
         void adxCommandBarButton2007About_Click(object sender)
         {
             AboutO2J about = new AboutO2J();
             about.ShowDialog();
+            about.Dispose();
         }
 
         void createJiraIssue_OnClick(object sender, IRibbonControl control, bool pressed)
@@ -538,6 +547,7 @@ namespace outlook2jira
                 // disposed form would throw.
                 if(!createJiraIssueDialog.IsDisposed)
                     createJiraIssueDialog.ShowDialog();
+                createJiraIssueDialog.Dispose();
                 // The mail item is released only on the path that used it. The dialog has already
                 // closed, because ShowDialog is modal.
                 Marshal.ReleaseComObject(mailItem);
@@ -553,6 +563,7 @@ namespace outlook2jira
                 AddCommentDialog jiraCommentDialog = new AddCommentDialog(mailItem);
                 if(!jiraCommentDialog.IsDisposed)
                     jiraCommentDialog.ShowDialog();
+                jiraCommentDialog.Dispose();
                 Marshal.ReleaseComObject(mailItem);
             }
         }
@@ -577,6 +588,7 @@ namespace outlook2jira
                     {
                         diag.ShowDialog();
                     }
+                    diag.Dispose();
                 }
                 else
                 {
@@ -606,6 +618,7 @@ namespace outlook2jira
 
             ConfigLogin loginDialog = new ConfigLogin();
             loginDialog.ShowDialog();
+            loginDialog.Dispose();
             return false;
         }
 
@@ -620,11 +633,13 @@ namespace outlook2jira
                 {
                     adxRibbonButtonForwardToJEMH.Visible = true;
                     adxRibbonMenuButtonForwardJEMH.Visible = true;
+                    e.Value = true;
                 }
                 else
                 {
                     adxRibbonButtonForwardToJEMH.Visible = false;
                     adxRibbonMenuButtonForwardJEMH.Visible = false;
+                    e.Value = false;
                 }
             }
 

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Windows.Forms;
 using AddinExpress.MSO;
 using Microsoft.Office.Interop.Outlook;
@@ -40,6 +42,9 @@ namespace O2J.Tests
                 storage.Save();
                 env.Host.Load(typeof(Outlook2Jira));
                 Assert.False(env.Host.Tabs[0].Visible);
+                // Hosts before the ribbon show the command bars instead, which must be gone too.
+                Assert.False(Ui.Get<ADXCommandBarPopup>(env.Host.Module, "adxCommandBarPopup2007").Visible);
+                Assert.False(Ui.Get<ADXCommandBarButton>(env.Host.Module, "adxCommandBarButton2007CreateJiraIssue").Visible);
             }
         }
 
@@ -67,6 +72,8 @@ namespace O2J.Tests
                 Assert.Equal("demo", env.Settings.getJiraUsername());
                 Assert.Equal("demo", env.Settings.getJiraPassword());
                 Assert.Equal("Server", env.Settings.getJiraDeploymentType());
+                // The clients leave certificate checks on.
+                Assert.False(ServicePointManager.ServerCertificateValidationCallback(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
             }
         }
 
@@ -76,6 +83,8 @@ namespace O2J.Tests
             using (Env env = new Env())
             {
                 env.Settings.setHeaderInformation(true);
+                // A stored field that the server no longer has is dropped on save.
+                env.Settings.setCopyMailAddressToCFRecipient("customfield_99999");
                 env.Settings.saveStorageItem();
                 env.Host.Load(typeof(Outlook2Jira));
                 System.Collections.Generic.List<string> seen = Ui.Run<ConfigAdvanced>(() => env.Host.Click("Advanced configuration"), form =>
@@ -105,6 +114,7 @@ namespace O2J.Tests
                 Assert.Equal("[A-Z]{2,}", env.Settings.getCustomIssueKeyPattern());
                 Assert.Equal("Task", env.Settings.getDefaultIssueType());
                 Assert.Equal("customfield_10100", env.Settings.getCopyMailAddressToCFSender());
+                Assert.Equal("", env.Settings.getCopyMailAddressToCFRecipient());
             }
         }
 

@@ -60,9 +60,9 @@ namespace outlook2jira.RemoteClient
         private void initializeClient(bool testConnection, string baseUri)
         {
 
-            //bypass self-signed certificates
+            //accept only certificates that pass validation
             ServicePointManager.ServerCertificateValidationCallback +=
-                (sender, certificate, chain, sslPolicyErrors) => true;
+                (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
 
             try
             {
