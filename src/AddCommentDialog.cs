@@ -526,8 +526,9 @@ namespace outlook2jira
             //query to select by status
             if (listBoxStatus.SelectedItems.Count > 0)
             {
-                // Appends the selected status Ids, for example "AND status in (1, 3)". The counter
-                // keeps a separator from following the last Id.
+                // Appends the selected status Ids, for example "AND status in (1, 3)", with AND
+                // only after a project or scope. The counter keeps a separator from following the
+                // last Id.
                 jqlQuery += (jqlQuery.Equals("") ? "" : "AND ") + "status in (";
                 int count = 1;
                 foreach (RemoteClient.Status status in listBoxStatus.SelectedItems)
