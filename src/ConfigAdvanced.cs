@@ -326,11 +326,11 @@ namespace outlook2jira
             if (logFile != null) {
                 // Single quotes are stripped for the existence check and for notepad; the quoted
                 // path is what gets shown.
-                string noHighlighted = Regex.Replace(logFile, @"'", "");
-                if (File.Exists(noHighlighted))
+                string unquotedLogFile = Regex.Replace(logFile, @"'", "");
+                if (File.Exists(unquotedLogFile))
                 {
                     MessageBox.Show(logFile);
-                    Process.Start("notepad.exe", noHighlighted);
+                    Process.Start("notepad.exe", unquotedLogFile);
                 }
                 else {
                    MessageBox.Show(resMan.GetString("showLogNoLogFileFound") +" "+ logFile,"Logging", 

@@ -313,11 +313,11 @@ namespace outlook2jira
             e.Handled = true;
         }
 
-        private void NotifyCreateIssueDialogAboutIssueCreation(string issueLink)
+        private void NotifyCreateIssueDialogAboutIssueCreation(string issueKey)
         {
             // Owner must be a CreateIssueDialog; any other owner, or none, makes this cast throw.
             CreateIssueDialog creator = ((CreateIssueDialog)Owner);
-            creator.IssueHasBeenCreatedByBrowser(issueLink);
+            creator.IssueHasBeenCreatedByBrowser(issueKey);
         }
 
         private void cleanupAndClose()

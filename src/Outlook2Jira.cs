@@ -452,9 +452,9 @@ namespace outlook2jira
 
         private void adxRibbonButtonConnectionSettings_OnClick(object sender, IRibbonControl control, bool pressed)
         {
-            ConfigLogin createJiraIssueDialog = new ConfigLogin();
-            createJiraIssueDialog.ShowDialog();
-            createJiraIssueDialog.Dispose();
+            ConfigLogin loginDialog = new ConfigLogin();
+            loginDialog.ShowDialog();
+            loginDialog.Dispose();
         }
 
         void adxRibbonButtonAdvancedConfig_OnClick(object sender, IRibbonControl control, bool pressed)
@@ -478,9 +478,9 @@ namespace outlook2jira
 
         private void adxCommandBarButton2007_ConnectionSettings_Click(object sender)
         {
-            ConfigLogin createJiraIssueDialog = new ConfigLogin();
-            createJiraIssueDialog.ShowDialog();
-            createJiraIssueDialog.Dispose();
+            ConfigLogin loginDialog = new ConfigLogin();
+            loginDialog.ShowDialog();
+            loginDialog.Dispose();
         }
 
         void adxCommandBarButton2007AdvancedConfig_Click(object sender)
