@@ -452,7 +452,7 @@ namespace outlook2jira
                 // pattern is empty, so no query runs during setup.
                 comboBoxSelectProject.DataSource = limitedList;
                 string preselectedProject;
-                preselectedProject = utils.preselectProject(projects, utils.GetSendersMailAddressFromMailitem((MailItem)mailItem));
+                preselectedProject = utils.preselectProject(projects, utils.GetSendersMailAddressFromMailitem(mailItem));
                 if (preselectedProject != null)
                 {
                     comboBoxSelectProject.SelectedValue = preselectedProject;

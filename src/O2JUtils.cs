@@ -275,7 +275,7 @@ namespace outlook2jira
                 {
                     // The spaces around the markup keep it from joining the text next to it once
                     // the HTML is stripped.
-                    imgMarkup = " !" + attachmentName + "|thumbnail! ";
+                    imgMarkup = " !" + attachmentName + WIKI_MARKUP_THUMBNAIL_ATTRIBUTE + "! ";
                 }
                 else
                 {
@@ -316,7 +316,6 @@ namespace outlook2jira
                         var regExStr = "^" + Regex.Escape(mailPattern);
                         regExStr = regExStr.Replace("\\*", ".*");
                         regExStr = regExStr.Replace("\\?", ".") + "$";
-                        Regex regEx = new Regex(regExStr);
                         // The match is case-sensitive, so the pattern has to match the sender
                         // address case exactly.
                         Match match = Regex.Match(senderMailAddress, regExStr, RegexOptions.Singleline);
@@ -386,7 +385,6 @@ namespace outlook2jira
                 pattern = string.Format(@"(?<IssueKey>{0}-\d+)", JIRA_ISSUE_KEY_PATTERN);
             }
 
-            Regex regEx = new Regex(pattern);
             MatchCollection matches = Regex.Matches(subject, pattern, RegexOptions.Singleline);
             foreach (Match match in matches)
             {
@@ -549,7 +547,7 @@ namespace outlook2jira
                     {
                         if (userProperties.isUseThumbnailAttribute())
                         {
-                            attachmentText += "!" + getAttachmentNameWithSuffix(att.FileName, attachmentSuffix) + "|thumbnail!" + Environment.NewLine;
+                            attachmentText += "!" + getAttachmentNameWithSuffix(att.FileName, attachmentSuffix) + WIKI_MARKUP_THUMBNAIL_ATTRIBUTE + "!" + Environment.NewLine;
                         }
                         else
                         {
@@ -683,22 +681,22 @@ namespace outlook2jira
                 {
 
                     // save as MSG ("Outlook MAPI" email format)
-                    if (outputFileExt.Contains(("msg")))
+                    if (outputFileExt.Contains("msg"))
                     {
                         mailItem.SaveAs(targetpath, Microsoft.Office.Interop.Outlook.OlSaveAsType.olMSG);
                     }
                     // save as DOC ("Word" email format)
-                    else if (outputFileExt.Contains(("doc")))
+                    else if (outputFileExt.Contains("doc"))
                     {
                         mailItem.SaveAs(targetpath, Microsoft.Office.Interop.Outlook.OlSaveAsType.olDoc);
                     }
                     // save as RTF ("Outlook Rich Text Format" email format)
-                    else if (outputFileExt.Contains(("rtf")))
+                    else if (outputFileExt.Contains("rtf"))
                     {
                         mailItem.SaveAs(targetpath, Microsoft.Office.Interop.Outlook.OlSaveAsType.olRTF);
                     }
                     // save as HTML ("HTML" email format)
-                    else if (outputFileExt.Contains(("html")))
+                    else if (outputFileExt.Contains("html"))
                     {
                         mailItem.SaveAs(targetpath, Microsoft.Office.Interop.Outlook.OlSaveAsType.olHTML);
                     }
@@ -906,16 +904,16 @@ namespace outlook2jira
                 }
             }
             Marshal.ReleaseComObject(recipients);
-            string recieverMailAddress = GetSendersMailAddressFromMailitem(mailItem);
-            if (!string.IsNullOrEmpty(recieverMailAddress) && recieverMailAddress.Contains("@"))
+            string senderMailAddress = GetSendersMailAddressFromMailitem(mailItem);
+            if (!string.IsNullOrEmpty(senderMailAddress) && senderMailAddress.Contains("@"))
             {
-                mimeMail.From = new MailAddress(recieverMailAddress);
+                mimeMail.From = new MailAddress(senderMailAddress);
             }
             else
             {
                 if (logging)
                 {
-                    logger.Debug("Could not retrieve a valid recipients mail address from MAPI mail while converting to MIME message: " + recieverMailAddress);
+                    logger.Debug("Could not retrieve a valid recipients mail address from MAPI mail while converting to MIME message: " + senderMailAddress);
                 }
             }
             var coll = MailItemExtensions.HeaderCollection(mailItem);
@@ -954,7 +952,7 @@ namespace outlook2jira
         /// </summary>
         public string GetSendersMailAddressFromMailitem(MailItem mailItem)
         {
-            string recieverMailAddress = "";
+            string senderMailAddress = "";
             try
             {
                 var reply = mailItem.Reply();
@@ -963,7 +961,7 @@ namespace outlook2jira
                 {
                     if (recipient.Type == (int)OlMailRecipientType.olTo) 
                     {
-                            recieverMailAddress = GetSMTPAddressByMailAccountType(recipient.AddressEntry);
+                            senderMailAddress = GetSMTPAddressByMailAccountType(recipient.AddressEntry);
                     }
                 }
                 Marshal.ReleaseComObject(recipients);
@@ -971,7 +969,7 @@ namespace outlook2jira
             catch (Exception ex)
             {
             }
-            return recieverMailAddress;
+            return senderMailAddress;
         }
 
         /// <summary>

@@ -372,7 +372,7 @@ namespace outlook2jira.RemoteClient
         {
             try
             {
-                var resource = string.Format("project");
+                var resource = "project";
                 var restRequest = O2JRestRequest(resource, Method.GET);
                 restRequest.AddHeader("ContentType", "application/json");
 
@@ -448,7 +448,6 @@ namespace outlook2jira.RemoteClient
                 string resource = string.Format("issue/createmeta?expand=projects.issuetypes.fields&projectIds={0}&issuetypeIds={1}", projectId, issueTypeId);
                 var restRequest = O2JRestRequest(resource, Method.GET);
                 restRequest.AddHeader("ContentType", "application/json");
-                var client = new RestClient(this.baseUriRest);
                 IRestResponse response = ExecuteRequest(restRequest);
 
                 AssertStatus(response, HttpStatusCode.OK);
